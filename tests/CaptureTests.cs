@@ -34,8 +34,16 @@ namespace Tests
 			using (Scanner scanner = new Scanner())
 			{
 				tCapture.Form1 form = (tCapture.Form1)scanner.Show(new tCapture.Form1());
-				Scanner.Press(form, "buttonExit");
+				tCapture.Preview preview = (tCapture.Preview)typeof(tCapture.Form1)
+					.GetField("_previewObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+				// Stopping takes the device longer than EXIT waits; should the Exit request be lost,
+				// the timer repeats it so that EXIT's Join returns and the test can fail.
+				scanner.Slow = "CBScanner.ImageStreamStop()";
+				bool lost = false;
+				using (new Timer(state => { lost = true; preview.RequestExit(); }, null, 5000, 1000))
+					Scanner.Press(form, "buttonExit");
 
+				Assert.False(lost);
 				Thread worker = (Thread)typeof(tCapture.Form1)
 					.GetField("_previewThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 				Assert.False(worker.IsAlive);

@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -23,6 +24,24 @@ namespace Tests
 				Assert.True(drawn);
 				Assert.True(stopped);
 				Assert.Equal("CBScanner.ImageStreamStop()\nCBScanner.AimerOn(False)\n", second);
+			}
+		}
+
+		[Fact]
+		public void ASecondPressWhileThePreviewStartsStillStopsIt()
+		{
+			using (Scanner scanner = new Scanner())
+			{
+				tPreview.Form1 form = (tPreview.Form1)scanner.Show(new tPreview.Form1());
+				scanner.Slow = "CBScanner.CaptureImage()";
+				Scanner.Press(form, "buttonPreviewCapture");
+				// The second press comes while the worker is still starting the stream.
+				Thread.Sleep(500);
+				Scanner.Press(form, "buttonPreviewCapture");
+				bool stopped = Scanner.Until(() => scanner.Told.Contains("CBScanner.ImageStreamStop()"));
+				Scanner.Press(form, "buttonExit");
+
+				Assert.True(stopped);
 			}
 		}
 

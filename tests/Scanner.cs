@@ -16,7 +16,7 @@ namespace Tests
 	public class Scanner : IDisposable
 	{
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-		private readonly StringWriter _told = new StringWriter();
+		private readonly Lines _told = new Lines();
 		private readonly TextWriter _sync;
 		private readonly TextWriter _console = Console.Out;
 
@@ -35,6 +35,12 @@ namespace Tests
 			Environment.SetEnvironmentVariable("CBSCANNER_FRAME", frame);
 			_sync = TextWriter.Synchronized(_told);
 			Console.SetOut(_sync);
+		}
+
+		/// <summary>The stand-in's line that the device takes 1.5 s over, longer than EXIT's one-second wait.</summary>
+		public string Slow
+		{
+			set { _told.Slow = value; }
 		}
 
 		public string Told
@@ -90,6 +96,18 @@ namespace Tests
 		{
 			Console.SetOut(_console);
 			Environment.SetEnvironmentVariable("CBSCANNER_FRAME", null);
+		}
+
+		private class Lines : StringWriter
+		{
+			public string Slow;
+
+			public override void WriteLine(string value)
+			{
+				if (value == Slow)
+					Thread.Sleep(1500);
+				base.WriteLine(value);
+			}
 		}
 	}
 }

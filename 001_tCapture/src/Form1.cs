@@ -124,6 +124,7 @@ namespace tCapture
         private int _previewInterval;
         private PreviewCommand _command;
         private Graphics _formGraphics;
+        private readonly object _commandLock = new object();
 
         public Preview(Graphics formGraphics, CBScanner BScanner)
         {
@@ -141,17 +142,17 @@ namespace tCapture
 
         public void RequestStop()
         {
-            _command = PreviewCommand.Stop;
+            lock (_commandLock) _command = PreviewCommand.Stop;
         }
 
         public void RequestCapture()
         {
-            _command = PreviewCommand.Capture;
+            lock (_commandLock) _command = PreviewCommand.Capture;
         }
 
         public void RequestExit()
         {
-            _command = PreviewCommand.Exit;
+            lock (_commandLock) _command = PreviewCommand.Exit;
         }
 
         public int GetPreviewInterval()
@@ -178,14 +179,13 @@ namespace tCapture
                 {
                     case PreviewCommand.Stop:
                         PreviewStop();
-                        // A request written while this case runs is lost, because the field is
-                        // reset afterwards.
-                        _command = PreviewCommand.Stopped;
+                        // The field is reset only if no new request was written while this case ran.
+                        lock (_commandLock) if (_command == PreviewCommand.Stop) _command = PreviewCommand.Stopped;
                         break;
                     case PreviewCommand.Capture:
                         PreviewStop();
                         PreviewCapture();
-                        _command = PreviewCommand.Stopped;
+                        lock (_commandLock) if (_command == PreviewCommand.Capture) _command = PreviewCommand.Stopped;
                         break;
                     case PreviewCommand.Exit:
                         _command = PreviewCommand.Exit;

@@ -22,11 +22,12 @@ namespace tPreview
 		private CBScanner _BScanner;
 		private int _previewInterval;
 		/// <summary>
-		/// Written by the UI thread and read by the worker with no lock; each request simply
-		/// overwrites the last.
+		/// Written by the UI thread and read by the worker; each request overwrites the last, and
+		/// the worker moves it on only if no new request came while it ran the last one.
 		/// </summary>
 		private Preview.PreviewCommand _command;
 		private System.Drawing.Graphics _formGraphics;
+		private readonly object _commandLock = new object();
 
 		public Preview(System.Drawing.Graphics formGraphics,CBScanner BScanner)
 		{
@@ -49,22 +50,22 @@ namespace tPreview
 
 		public void RequestStart()
 		{
-			_command = Preview.PreviewCommand.Start;
+			lock (_commandLock) _command = Preview.PreviewCommand.Start;
 		}
 
 		public void RequestStop()
 		{
-			_command = Preview.PreviewCommand.Stop;
+			lock (_commandLock) _command = Preview.PreviewCommand.Stop;
 		}
 
 		public void RequestCapture()
 		{
-			_command = Preview.PreviewCommand.Capture;
+			lock (_commandLock) _command = Preview.PreviewCommand.Capture;
 		}
 
 		public void RequestExit()
 		{
-			_command = Preview.PreviewCommand.Exit;
+			lock (_commandLock) _command = Preview.PreviewCommand.Exit;
 		}
 
 		public int GetPreviewInterval()
@@ -91,19 +92,19 @@ namespace tPreview
 				{
 					case PreviewCommand.Start:
 						PreviewStart();
-						_command = Preview.PreviewCommand.Continue;
+						lock (_commandLock) if (_command == PreviewCommand.Start) _command = Preview.PreviewCommand.Continue;
 						break;
 					case PreviewCommand.Continue:
 						PreviewContinue();
 						break;
 					case PreviewCommand.Stop:
 						PreviewStop();
-						_command = Preview.PreviewCommand.Stopped;
+						lock (_commandLock) if (_command == PreviewCommand.Stop) _command = Preview.PreviewCommand.Stopped;
 						break;
 					// Capture only stops the stream, the same as Stop.
 					case PreviewCommand.Capture:
 						PreviewStop();
-						_command = Preview.PreviewCommand.Stopped;
+						lock (_commandLock) if (_command == PreviewCommand.Capture) _command = Preview.PreviewCommand.Stopped;
 						break;
 					case PreviewCommand.Exit:
 						_command = Preview.PreviewCommand.Exit;
