@@ -105,10 +105,9 @@ namespace tCapture
 			// Gives the worker time to act on Stop before the request is overwritten by Exit.
 			Thread.Sleep(1000);
  		   	_previewObject.RequestExit();
-            // Disposes the form graphics before Join, so a capture still drawing at this point
-            // would use a disposed object.
-            _previewObject.Dispose();
+            // Disposes the form graphics only after Join, so no capture is still drawing on them.
 			_previewThread.Join();
+            _previewObject.Dispose();
 
             // The scanner is closed only after the worker has exited, so no scanner call overlaps
             // Close.

@@ -188,8 +188,8 @@ namespace tPreview
 			// The worker must see Exit and leave its loop before Join can return; Close comes
 			// after Join so the worker never touches a closed scanner.
 			_previewObject.RequestExit();
-			_previewObject.Dispose();
 			_previewThread.Join();
+			_previewObject.Dispose();
 			BScanner.Close();
 			System.Windows.Forms.Application.Exit();
 		}
