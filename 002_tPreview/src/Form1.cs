@@ -202,7 +202,7 @@ namespace tPreview
 
 			// The aimer is switched directly only while a start is still pending; the worker moves
 			// Start on to Continue within about a millisecond.
-			if (_previewObject.RequesetCommandState() == (int)Preview.PreviewCommand.Start)
+			if (_previewObject.RequestCommandState() == (int)Preview.PreviewCommand.Start)
 			{
 				if (fAimerOn == false)
 					BScanner.AimerOn(false);
@@ -228,7 +228,7 @@ namespace tPreview
 			fAimerOn = checkBox1.Checked;
 			fIlluminationOn = checkBox2.Checked;
 
-			if (_previewObject.RequesetCommandState() == (int)Preview.PreviewCommand.Start)
+			if (_previewObject.RequestCommandState() == (int)Preview.PreviewCommand.Start)
 			{
 				if (fIlluminationOn == false)
 					BScanner.IlluminationOn(false);

@@ -43,7 +43,7 @@ namespace tPreview
 			_formGraphics.Dispose();
 		}
 
-		public int RequesetCommandState()
+		public int RequestCommandState()
 		{
 			return (int)_command;
 		}
