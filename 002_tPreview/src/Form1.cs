@@ -136,7 +136,7 @@ namespace tPreview
 			BScanner = new CBScanner();
 			BScanner.Enable(true);
 			BScanner.SetScanImageMode(1);
-			BScanner.SetScanLightsMode(3);
+			BScanner.SetScanLightsMode((int)SCANLIGHTSMODE.SCANLIGHTSMODE_ON);
 
 			_previewState = PreviewState.Stopped;
 			// The Graphics is made here on the UI thread but drawn on only by the worker thread;
@@ -183,7 +183,7 @@ namespace tPreview
 			BScanner.SetScanImageMode(0);
 			BScanner.AimerOn(false);
 			BScanner.IlluminationOn(false);
-			BScanner.SetScanLightsMode(0);
+			BScanner.SetScanLightsMode((int)SCANLIGHTSMODE.SCANLIGHTSMODE_OFF);
 
 			// The worker must see Exit and leave its loop before Join can return; Close comes
 			// after Join so the worker never touches a closed scanner.
