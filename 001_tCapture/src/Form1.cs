@@ -218,8 +218,7 @@ namespace tCapture
 			Rectangle rectDst = new Rectangle(0, 0, 240, 200);
 			// Scales a 752x480 source area into 240x200, so the picture is squeezed unevenly.
 			Rectangle rectSrc = new Rectangle(0, 0, 752, 480);
-			GraphicsUnit unit = GraphicsUnit.Pixel;
-			_formGraphics.DrawImage(bitmap, rectDst, rectSrc, unit);
+			_formGraphics.DrawImage(bitmap, rectDst, rectSrc, GraphicsUnit.Pixel);
         }
 
         private enum PreviewCommand

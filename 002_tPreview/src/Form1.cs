@@ -159,11 +159,9 @@ namespace tPreview
 				case PreviewState.Stopped:
 					_previewState = PreviewState.Started;
 					_previewObject.RequestStart();
-					bool fAimerOn;
-					fAimerOn = checkBox1.Checked;
 					// The aimer follows the checkbox only when the preview starts, so a box
 					// cleared earlier stays honoured.
-					BScanner.AimerOn(fAimerOn);
+					BScanner.AimerOn(checkBox1.Checked);
 					break;
 				default:
 					break;

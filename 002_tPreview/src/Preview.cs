@@ -144,8 +144,7 @@ namespace tPreview
 			Rectangle destRect = new Rectangle(0,0,240,200);
 			// The source size is fixed at 752 by 480 and scaled into 240 by 200.
 			Rectangle srcRect = new Rectangle(0,0,752,480);//752*480
-			GraphicsUnit gu = GraphicsUnit.Pixel;
-			_formGraphics.DrawImage(bitmap, destRect, srcRect, gu);
+			_formGraphics.DrawImage(bitmap, destRect, srcRect, GraphicsUnit.Pixel);
 		}
 	}
 }
